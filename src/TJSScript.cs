@@ -8,6 +8,7 @@
 
 
 using UnityEngine;
+using AOT;
 using System;
 using System.Collections.Generic;
 
