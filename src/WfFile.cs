@@ -54,9 +54,10 @@ public class WfFile : AFileBase {
 		{
 			return null;
 		}
-		// Reads GetSize() bytes from the current position, then seeks back, so the position is
-		// unchanged afterwards.
+		// Reads GetSize() bytes from the start, then seeks back, so the position is unchanged
+		// afterwards.
 		Int32 pos = Tell();
+		Seek(0, true);
 		byte[] dest = new byte[GetSize()];
 		fixed(byte *ptr = dest)
 		{
