@@ -1,5 +1,7 @@
-// The example host: it does the engine's part for the project's two engine scripts.
+// The example host: it does the engine's part for the project's two engine scripts, then runs
+// start.ks from the folder given on the command line through the scenario interpreter.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Program
@@ -22,5 +24,39 @@ public static class Program
 		info.AddComponent<SampleInfo>();
 		GUILayout.QueueClick("http://itween.pixelplacement.com");
 		info.SendMessage("OnGUI");
+
+		if(args.Length > 0)
+			RunScenario(args[0]);
+	}
+
+	static void RunScenario(string folder)
+	{
+		using FileSystemWindows fs = new FileSystemWindows();
+		if(!fs.AddFolder(System.IO.Path.GetFullPath(folder)))
+		{
+			Console.WriteLine("No such folder: " + folder);
+			return;
+		}
+		TJSScript tjs = TJSScript.Create(fs);
+		using (KagScript kag = new KagScript(tjs))
+		{
+			// Each tag prints the text before it and its attributes; [s] stops the scenario.
+			foreach(string tag_name in new[] { "color", "wait", "name", "s" })
+			{
+				kag.AddTagCallBack(tag_name, tag =>
+				{
+					List<string> attributes = new List<string>();
+					foreach(KeyValuePair<string, string> pair in tag.GetTagList())
+						attributes.Add(pair.Key + "=" + pair.Value);
+					Console.WriteLine("[text] " + kag.GetText());
+					Console.WriteLine("[" + tag_name + "] " + string.Join(" ", attributes));
+					kag.TextClear();
+					return tag_name == "s";
+				});
+			}
+			kag.LoadScenario("start.ks");
+			while(kag.Exec() && kag.prev_tag_name != "s") {}
+		}
+		TJSScript.Release();
 	}
 }

@@ -578,7 +578,7 @@ public class TJSScript : IDisposable {
 		if ( is_disposed_ )	{ return; }
 
 		// イベントの削除経路検索の拡張クラスのインスタンスを削除する
-		KagEvent.RemoveInstance( GetUniqueID() );
+		TJSFunctionEvent.RemoveInstance( GetUniqueID() );
 
 		// コールバック関数を解放する
 		static_tjs_function_call_back_.Free();

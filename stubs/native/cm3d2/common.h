@@ -76,6 +76,27 @@ inline std::vector<std::string> Split(const std::string& text, char separator)
 	return parts;
 }
 
+// A script value: void, string, integer or real, converted as the script language does.
+struct Variant {
+	enum Type { kVoid = 0, kString = 2, kInteger = 4, kReal = 5 };
+	Type type = kVoid;
+	std::string text;
+	int64_t integer = 0;
+	double real = 0;
+
+	static Variant Integer(int64_t value) { Variant v; v.type = kInteger; v.integer = value; return v; }
+	static Variant Real(double value) { Variant v; v.type = kReal; v.real = value; return v; }
+	static Variant String(const std::string& value) { Variant v; v.type = kString; v.text = value; return v; }
+	int64_t AsInteger() const;
+	double AsReal() const;
+	std::string AsString() const;
+};
+
+// The script object behind DLL_TJS_* (tjs.cpp): its file system, and evaluation of a text whose
+// errors go to its console. False when the text failed.
+FileSystem* TjsFileSystem(void* script);
+bool TjsEval(void* script, const std::string& text, Variant* result);
+
 // The enum table behind DLL_EnumData_* (enumdata.cpp); -1 when the name is absent.
 int32_t EnumDataFind(void* enum_data, const std::string& name);
 
