@@ -265,13 +265,6 @@ private:
 	size_t pos_ = 0;
 };
 
-Script* ScriptOf(void* data) { return *static_cast<Script**>(data); }
-
-void Run(Script* script, const std::string& text, Variant* result)
-{
-	cm3d2::TjsEval(script, text, result);
-}
-
 }
 
 cm3d2::FileSystem* cm3d2::TjsFileSystem(void* script) { return static_cast<Script*>(script)->file_system; }
@@ -328,12 +321,12 @@ CM3D2_EXPORT void DLL_TJS_DeleteTjsScriptClass(Script** data)
 	*data = nullptr;
 }
 
-CM3D2_EXPORT void DLL_TJS_ExecScript(Script** data, const char* text, Variant* result) { Run(ScriptOf(data), text, result); }
-CM3D2_EXPORT void DLL_TJS_EvalScript(Script** data, const char* text, Variant* result) { Run(ScriptOf(data), text, result); }
+CM3D2_EXPORT void DLL_TJS_ExecScript(Script** data, const char* text, Variant* result) { cm3d2::TjsEval(*data, text, result); }
+CM3D2_EXPORT void DLL_TJS_EvalScript(Script** data, const char* text, Variant* result) { cm3d2::TjsEval(*data, text, result); }
 
 CM3D2_EXPORT void DLL_TJS_ExecScriptFile(Script** data, cm3d2::File* file, Variant* result)
 {
-	if(file != nullptr) Run(ScriptOf(data), file->Text(), result);
+	if(file != nullptr) cm3d2::TjsEval(*data, file->Text(), result);
 }
 
 CM3D2_EXPORT void DLL_TJS_EvalScriptFile(Script** data, cm3d2::File* file, Variant* result)
