@@ -79,7 +79,10 @@ public class DeviceTests
 	[DllImport("libX11.so.6")] static extern int XSetWindowBackground(IntPtr display, IntPtr window, ulong pixel);
 	[DllImport("libX11.so.6")] static extern int XClearWindow(IntPtr display, IntPtr window);
 	[DllImport("libX11.so.6")] static extern int XSync(IntPtr display, int discard);
-	[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+
+	// Held for the whole run: Xvfb resets when its last client leaves, and refuses connections
+	// while it does.
+	static readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
 
 	static string PrimaryMonitorName(out int width, out int height)
 	{
@@ -102,13 +105,11 @@ public class DeviceTests
 	[Fact]
 	public void MonitorsAreTheXScreens()
 	{
-		IntPtr display = XOpenDisplay(IntPtr.Zero);
 		Assert.NotEqual(IntPtr.Zero, display);
 		int screen = XDefaultScreen(display);
 		string name = PrimaryMonitorName(out int width, out int height);
 		Assert.EndsWith("." + screen, name);
 		Assert.Equal((XDisplayWidth(display, screen), XDisplayHeight(display, screen)), (width, height));
-		XCloseDisplay(display);
 	}
 
 	delegate void RenderEvent(int event_id);
@@ -117,8 +118,8 @@ public class DeviceTests
 	public void DesktopDuplicationCopiesTheScreenIntoATexture()
 	{
 		Assert.Equal(IntPtr.Zero, DLLDesktopDuplication.CreateDesktopDuplication("no such screen"));
+		Assert.NotEqual(IntPtr.Zero, display);
 		string name = PrimaryMonitorName(out int width, out int height);
-		IntPtr display = XOpenDisplay(IntPtr.Zero);
 		IntPtr root = XRootWindow(display, XDefaultScreen(display));
 		XSetWindowBackground(display, root, 0xFF8000);
 		XClearWindow(display, root);
@@ -137,6 +138,5 @@ public class DeviceTests
 		Assert.Equal(1, DLLDesktopDuplication.GetDesktopDuplicationIsMousePointerVisible(duplication));
 		Assert.InRange(DLLDesktopDuplication.GetDesktopDuplicationGetMousePointerX(duplication), 0, width - 1);
 		DLLDesktopDuplication.DeleteDesktopDuplication(duplication);
-		XCloseDisplay(display);
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's renderers, materials, shaders and textures. A texture keeps its
 // RGBA pixels in native memory behind GetNativeTexturePtr, laid out as
-// {int32 width; int32 height; uint8_t* rgba}, which the device stand-in reads and writes.
+// {int32 width; int32 height; uint8_t* rgba}, which the device stand-in reads and writes. As in the
+// engine, a texture's native memory is not freed by the garbage collector.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -66,12 +67,6 @@ namespace UnityEngine
 			Marshal.WriteInt32(native_, 0, width);
 			Marshal.WriteInt32(native_, 4, height);
 			Marshal.WriteIntPtr(native_, 8, pixels);
-		}
-
-		~Texture2D()
-		{
-			Marshal.FreeHGlobal(Marshal.ReadIntPtr(native_, 8));
-			Marshal.FreeHGlobal(native_);
 		}
 
 		public int width { get; }
