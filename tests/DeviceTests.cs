@@ -81,8 +81,19 @@ public class DeviceTests
 	[DllImport("libX11.so.6")] static extern int XSync(IntPtr display, int discard);
 
 	// Held for the whole run: Xvfb resets when its last client leaves, and refuses connections
-	// while it does.
-	static readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
+	// while it does. A server that has just started may need a moment before it answers.
+	static readonly IntPtr display = Open();
+
+	static IntPtr Open()
+	{
+		IntPtr opened = XOpenDisplay(IntPtr.Zero);
+		for (int i = 0; opened == IntPtr.Zero && i < 50; ++i)
+		{
+			System.Threading.Thread.Sleep(100);
+			opened = XOpenDisplay(IntPtr.Zero);
+		}
+		return opened;
+	}
 
 	static string PrimaryMonitorName(out int width, out int height)
 	{
