@@ -39,6 +39,7 @@ struct Tag {
 		return nullptr;
 	}
 	std::string Value(const std::string& attribute) const;
+	bool Evaluate(const std::string& raw, Variant* result) const;
 };
 
 struct Scenario {
@@ -152,8 +153,7 @@ struct Scenario {
 		} else {
 			auto it = tags.find(cm3d2::Hash(tag.name));
 			if(it != tags.end() && it->second != nullptr) {
-				Tag copy = tag;
-				return it->second(&copy);
+				return it->second(const_cast<Tag*>(&tag));
 			}
 		}
 		return false;
@@ -244,10 +244,17 @@ std::string Tag::Value(const std::string& attribute) const
 {
 	const std::string* value = Find(attribute);
 	if(value == nullptr) return "";
-	if(value->empty() || (*value)[0] != '&' || owner->script == nullptr) return *value;
 	Variant result;
-	cm3d2::TjsEval(owner->script, value->substr(1), &result);
-	return result.AsString();
+	return Evaluate(*value, &result) ? result.AsString() : *value;
+}
+
+// A value starting '&' is evaluated by the scenario's script object; false for any other value.
+bool Tag::Evaluate(const std::string& raw, Variant* result) const
+{
+	if(raw.empty() || raw[0] != '&' || owner->script == nullptr) return false;
+	*result = Variant();
+	cm3d2::TjsEval(owner->script, raw.substr(1), result);
+	return true;
 }
 
 Scenario* Of(void* data) { return *static_cast<Scenario**>(data); }
@@ -388,11 +395,7 @@ CM3D2_EXPORT int32_t DLL_KAG_TAG_GetTagProperty(Tag* tag, const char* name, Vari
 {
 	const std::string* raw = tag->Find(name);
 	if(raw == nullptr) return 0;
-	if(!raw->empty() && (*raw)[0] == '&' && tag->owner->script != nullptr) {
-		**var_data = Variant();
-		cm3d2::TjsEval(tag->owner->script, raw->substr(1), *var_data);
-		return 1;
-	}
+	if(tag->Evaluate(*raw, *var_data)) return 1;
 	char* end = nullptr;
 	long long integer = std::strtoll(raw->c_str(), &end, 10);
 	bool is_integer = !raw->empty() && *end == 0 && !std::isspace((unsigned char)(*raw)[0]);
