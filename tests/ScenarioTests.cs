@@ -13,8 +13,8 @@ public class ScenarioTests : IDisposable
 	{
 		string dir = Capture.TempDir();
 		File.WriteAllText(Path.Combine(dir, "start.ks"),
-			"; comment\n*start|Opening\nHello [name who=&'Mi'+'ku' size=12 flag]world\n@call target=*sub\n@jump storage=next.ks target=*there\n*sub\nin sub\n@return\n");
-		File.WriteAllText(Path.Combine(dir, "other.ks"), "*there\r\n@stop\r\nafter [[stop]\r\n");
+			"; comment\n*start|Opening\nHello [name who=x who=&'Mi'+'ku' size=12 flag]world\n@call target=*sub\n@jump storage=&'next'+'.ks' target=*there\n*sub\nin sub\n@return\n");
+		File.WriteAllText(Path.Combine(dir, "other.ks"), "*there\r\n@stop\r\nafter [[stop]\r\n@jump target=*nosuch\r\n@call storage=nosuch.ks\r\n");
 		fs_ = new FileSystemWindows();
 		fs_.AddFolder(dir);
 		tjs_ = TJSScript.Create(fs_);
@@ -61,21 +61,30 @@ public class ScenarioTests : IDisposable
 		Assert.Equal(2, kag.GetCurrentLine());
 		Assert.True(kag.IsExecScenario());
 
+		// A missing label or storage is named on stderr and the scenario goes on after the tag.
 		kag.TextClear();
-		Assert.False(kag.Exec());
+		string err = Capture.Stderr(() => Assert.False(kag.Exec()));
+		Assert.Contains("*nosuch", err);
+		Assert.Contains("nosuch.ks", err);
+		Assert.Equal(0, kag.callStackDepth);
+		Assert.Equal(10, events_.Count);
 		Assert.Equal("after [stop]", kag.GetText());
 		Assert.False(kag.IsExecScenario());
+
+		kag.LoadScenario("start.ks");
+		Assert.Equal("", kag.GetCurrentLabel());
 	}
 
 	[Fact]
-	public void RCallAndRReturnUseTheirOwnStack()
+	public void RCallAndRReturnUseTheirOwnStackAndReturnIntoAStringScenario()
 	{
 		using KagScript kag = NewKag();
 		kag.SetOnRCallCallBack((file, label) => events_.Add("rcall " + label + " " + kag.r_callStackDepth + kag.callStackDepth));
 		kag.SetOnRReturnFunction((file, label) => events_.Add("rreturn " + label + " " + kag.r_callStackDepth));
-		kag.LoadScenarioString("*a\n@rcall target=*b\n@stop\n*b\n@rreturn\n");
+		kag.LoadScenarioString("*a\n@rcall target=*b\n@call storage=start.ks target=*sub\n@stop\n*b\n@rreturn\n");
 		Assert.True(kag.Exec());
-		Assert.Equal(new[] { "label a False", "rcall b 10", "label b False", "rreturn a 0", "stop" }, events_);
+		Assert.Equal(new[] { "label a False", "rcall b 10", "label b False", "rreturn a 0", "label sub False", "stop" }, events_);
+		Assert.Equal(("", 4), (kag.GetCurrentFileName(), kag.GetCurrentLine()));
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@
 // Built-in tags: jump, call, return, rcall, rreturn. A value starting '&' is evaluated by the
 // scenario's script object.
 #include "common.h"
+#include <cstdio>
 #include <map>
 #include <set>
 
@@ -53,7 +54,7 @@ struct Scenario {
 	std::map<uint64_t, TagCallBack> tags;
 	std::map<std::string, std::vector<std::string>> cache;
 	std::string file, label, text;
-	std::vector<std::string> lines;
+	std::vector<std::string> lines, string_lines;
 	int32_t line = 0;
 	size_t pos = 0;
 	bool executing = false;
@@ -69,57 +70,84 @@ struct Scenario {
 		return lines;
 	}
 
-	// Opens a scenario file (through the Replace callback when set); false when it is missing.
-	bool Open(const std::string& requested, const std::string& label_name, bool notify)
+	// The lines of a scenario file, renamed by the Replace callback when set; null when it is missing.
+	const std::vector<std::string>* Read(std::string& name)
 	{
-		std::string name = requested;
 		if(on_replace != nullptr) {
 			std::vector<char> buffer(1024, 0);
-			on_replace(this, requested.c_str(), buffer.data(), int32_t(buffer.size()) - 1);
+			on_replace(this, name.c_str(), buffer.data(), int32_t(buffer.size()) - 1);
 			if(buffer[0] != 0) name = buffer.data();
 		}
 		auto cached = cache.find(cm3d2::Lower(name));
 		if(cached == cache.end()) {
 			cm3d2::File* source = file_system != nullptr ? file_system->Open(name) : nullptr;
-			if(source == nullptr) return false;
+			if(source == nullptr) return nullptr;
 			cached = cache.emplace(cm3d2::Lower(name), Lines(source->Text())).first;
 			delete source;
 		}
+		return &cached->second;
+	}
+
+	// Starts a scenario file; false when it is missing.
+	bool Open(std::string name)
+	{
+		const std::vector<std::string>* source = Read(name);
+		if(source != nullptr) Start(name, *source);
+		return source != nullptr;
+	}
+
+	// Starts the lines as the named file, at its top and with no label.
+	void Start(const std::string& name, const std::vector<std::string>& source)
+	{
 		file = name;
-		lines = cached->second;
+		lines = source;
 		line = 0;
 		pos = 0;
+		label.clear();
 		executing = true;
-		if(notify && on_load != nullptr) on_load(this, file.c_str(), label_name.c_str());
-		return true;
+	}
+
+	// The line of a label (without '*'), or -1.
+	static int32_t LabelLine(const std::vector<std::string>& lines, const std::string& name)
+	{
+		for(size_t i = 0; i < lines.size(); ++i) {
+			if(!lines[i].empty() && lines[i][0] == '*' && lines[i].substr(1, lines[i].find('|') - 1) == name) return int32_t(i);
+		}
+		return -1;
 	}
 
 	void GoToLabel(std::string name)
 	{
 		if(!name.empty() && name[0] == '*') name.erase(0, 1);
-		for(size_t i = 0; i < lines.size(); ++i) {
-			if(!lines[i].empty() && lines[i][0] == '*' && lines[i].substr(1, lines[i].find('|') - 1) == name) {
-				line = int32_t(i);
-				pos = 0;
-				label = name;
-				return;
-			}
-		}
+		int32_t found = LabelLine(lines, name);
+		if(found < 0) return;
+		line = found;
+		pos = 0;
+		label = name;
 	}
 
-	// Moves to storage/target; the file is opened again only when it changes.
-	void Jump(const Tag& tag)
+	// Moves to storage/target; the file is opened again only when it changes. A storage or target
+	// that is missing is named on stderr, the scenario stays after the tag and false is returned.
+	bool Jump(const Tag& tag)
 	{
 		std::string target = tag.Value("target");
 		if(!target.empty() && target[0] == '*') target.erase(0, 1);
-		const std::string* storage = tag.Find("storage");
-		if(storage != nullptr && !storage->empty() && cm3d2::Lower(*storage) != cm3d2::Lower(file)) {
-			if(!Open(*storage, target, true)) return;
+		std::string storage = tag.Value("storage");
+		bool other = !storage.empty() && cm3d2::Lower(storage) != cm3d2::Lower(file);
+		const std::vector<std::string>* source = other ? Read(storage) : &lines;
+		if(source == nullptr || (!target.empty() && LabelLine(*source, target) < 0)) {
+			std::fprintf(stderr, "[KAG] %s not found: %s\n", source == nullptr ? "storage" : "label", (source == nullptr ? storage : "*" + target).c_str());
+			return false;
+		}
+		if(other) {
+			Start(storage, *source);
+			if(on_load != nullptr) on_load(this, file.c_str(), target.c_str());
 		} else {
 			line = 0;
 			pos = 0;
 		}
 		if(!target.empty()) GoToLabel(target);
+		return true;
 	}
 
 	void Return(std::vector<Place>& stack)
@@ -127,7 +155,12 @@ struct Scenario {
 		if(stack.empty()) return;
 		Place place = stack.back();
 		stack.pop_back();
-		if(place.file != file) Open(place.file, place.label, false);
+		if(place.file.empty()) {
+			file.clear();
+			lines = string_lines;
+		} else if(place.file != file) {
+			Open(place.file);
+		}
 		line = place.line;
 		pos = place.pos;
 		label = place.label;
@@ -140,10 +173,12 @@ struct Scenario {
 		if(name == "jump") {
 			Jump(tag);
 		} else if(name == "call" || name == "rcall") {
-			(name == "call" ? call_stack : rcall_stack).push_back(Place{file, line, pos, label});
-			Jump(tag);
-			FileLabelCallBack callback = name == "call" ? on_call : on_rcall;
-			if(callback != nullptr) callback(this, file.c_str(), label.c_str());
+			Place here{file, line, pos, label};
+			if(Jump(tag)) {
+				(name == "call" ? call_stack : rcall_stack).push_back(here);
+				FileLabelCallBack callback = name == "call" ? on_call : on_rcall;
+				if(callback != nullptr) callback(this, file.c_str(), label.c_str());
+			}
 		} else if(name == "return") {
 			Return(call_stack);
 			if(on_return != nullptr) on_return(this, file.c_str(), line);
@@ -189,8 +224,13 @@ struct Scenario {
 					value = body.substr(start, i - start);
 				}
 			}
-			if(attribute.empty()) ++i;
-			else tag.attributes.emplace_back(attribute, value);
+			if(attribute.empty()) {
+				++i;
+				continue;
+			}
+			// A repeated attribute keeps the last value written.
+			tag.attributes.erase(std::remove_if(tag.attributes.begin(), tag.attributes.end(), [&](const auto& item) { return item.first == attribute; }), tag.attributes.end());
+			tag.attributes.emplace_back(attribute, value);
 		}
 		return tag;
 	}
@@ -304,13 +344,17 @@ CM3D2_EXPORT uint64_t DLL_KAG_AddTag(void* data, const char* tag_name, TagCallBa
 
 CM3D2_EXPORT int32_t DLL_KAG_RemoveTag(void* data, const char* tag_name) { return Of(data)->tags.erase(cm3d2::Hash(tag_name)) != 0; }
 
-CM3D2_EXPORT void DLL_KAG_LoadScenario(void* data, const char* file_name) { Of(data)->Open(file_name, "", true); }
+CM3D2_EXPORT void DLL_KAG_LoadScenario(void* data, const char* file_name)
+{
+	Scenario* scenario = Of(data);
+	if(scenario->Open(file_name) && scenario->on_load != nullptr) scenario->on_load(scenario, scenario->file.c_str(), "");
+}
 
 CM3D2_EXPORT void DLL_KAG_LoadScenarioString(void* data, const char* text)
 {
 	Scenario* scenario = Of(data);
 	scenario->file.clear();
-	scenario->lines = Scenario::Lines(text);
+	scenario->lines = scenario->string_lines = Scenario::Lines(text);
 	scenario->line = 0;
 	scenario->pos = 0;
 	scenario->executing = true;
@@ -370,7 +414,7 @@ CM3D2_EXPORT void DLL_KAG_Deserialize(void* data, const char* serialized)
 	std::vector<std::string> records = cm3d2::Split(serialized, '\n');
 	std::vector<std::string> position = cm3d2::Split(records[0], '\t');
 	if(position.size() < 4) return;
-	if(!position[0].empty()) s->Open(position[0], position[1], false);
+	if(!position[0].empty()) s->Open(position[0]);
 	s->label = position[1];
 	s->line = std::atoi(position[2].c_str());
 	s->pos = std::strtoul(position[3].c_str(), nullptr, 10);
