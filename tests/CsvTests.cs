@@ -9,7 +9,9 @@ public class CsvTests
 		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		string dir = Capture.TempDir();
 		string text = "名前,\"a,b\",12\r\n1.5,TRUE,\"1,2,3\"\n\"x\"\"y\nz\",abc,\"1,2\",0\n";
-		File.WriteAllBytes(Path.Combine(dir, "table.csv"), Encoding.GetEncoding(932).GetBytes(text));
+		byte[] broken = { (byte)'A', 0x82, (byte)'\n' };
+		File.WriteAllBytes(Path.Combine(dir, "table.csv"), [.. Encoding.GetEncoding(932).GetBytes(text), .. broken]);
+		File.WriteAllBytes(Path.Combine(dir, "empty.csv"), new byte[0]);
 		fs = new FileSystemWindows();
 		fs.AddFolder(dir);
 		CsvParser csv = new CsvParser();
@@ -26,10 +28,11 @@ public class CsvTests
 		{
 			Assert.True(csv.IsValid());
 			Assert.Equal(4, csv.max_cell_x);
-			Assert.Equal(3, csv.max_cell_y);
+			Assert.Equal(4, csv.max_cell_y);
 			Assert.Equal("名前", csv.GetCellAsString(0, 0));
 			Assert.Equal("a,b", csv.GetCellAsString(1, 0));
 			Assert.Equal("x\"y\nz", csv.GetCellAsString(0, 2));
+			Assert.Equal("A\uFFFD", csv.GetCellAsString(0, 3));
 			Assert.Equal(new byte[] { (byte)'1', (byte)'2' }, csv.GetCellAsBinary(2, 0));
 			Assert.Equal(12, csv.GetCellAsInteger(2, 0));
 			Assert.Equal(0, csv.GetCellAsInteger(1, 2));
@@ -47,6 +50,11 @@ public class CsvTests
 			string err = Capture.Stderr(() => v = csv.GetCellAsVector3(2, 2));
 			Assert.Contains("[2,2]Vector3形式ではありません", err);
 			Assert.Equal(0f, v.x);
+
+			using CsvParser empty = new CsvParser();
+			using AFileBase file = fs.FileOpen("empty.csv");
+			Assert.True(empty.Open(file));
+			Assert.False(empty.IsValid());
 		}
 	}
 

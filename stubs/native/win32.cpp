@@ -1,6 +1,8 @@
 // Stand-in for the Windows API that the project calls (Kernel32.dll and User32.Dll): text
 // conversion with iconv, and one plain window whose title and message boxes go to stderr.
 #include <iconv.h>
+#include <cerrno>
+#include <cstring>
 #include <cstdint>
 #include <cstdio>
 #include <string>
@@ -60,11 +62,15 @@ int32_t MultiByteToWideChar(uint32_t code_page, uint32_t, const char* multi_byte
 	char* in = const_cast<char*>(multi_byte);
 	char* out = reinterpret_cast<char*>(units.data());
 	size_t out_left = units.size() * sizeof(char16_t);
-	size_t result = iconv(cd, &in, &in_left, &out, &out_left);
-	iconv_close(cd);
-	if(result == (size_t)-1) {
-		return 0;
+	// A byte that is invalid or cut off becomes U+FFFD and the conversion goes on after it.
+	while(iconv(cd, &in, &in_left, &out, &out_left) == (size_t)-1 && (errno == EILSEQ || errno == EINVAL)) {
+		std::memcpy(out, u"\uFFFD", sizeof(char16_t));
+		out += sizeof(char16_t);
+		out_left -= sizeof(char16_t);
+		++in;
+		--in_left;
 	}
+	iconv_close(cd);
 	int32_t count = int32_t((units.size() * sizeof(char16_t) - out_left) / sizeof(char16_t));
 	if(cch_wide_char == 0) {
 		return count;

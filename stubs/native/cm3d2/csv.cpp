@@ -15,7 +15,7 @@ struct CsvParser {
 	}
 
 	// Rows end at LF or CRLF, cells are split at commas; a cell in double quotes may hold commas,
-	// line breaks and "" for a quote.
+	// line breaks and "" for a quote. An empty file is not valid.
 	void Parse(const std::string& text)
 	{
 		rows.clear();
@@ -53,7 +53,7 @@ struct CsvParser {
 			row.push_back(cell);
 			rows.push_back(row);
 		}
-		valid = true;
+		valid = !text.empty();
 	}
 };
 
