@@ -149,6 +149,11 @@ public class FileSystemTests
 		DLLFile.Data native = new DLLFile.Data { object_pointer = file.object_ptr };
 		Assert.Equal(content.Length, DLLFile.GetSize(ref native));
 		DLLFileSystemDelegate.DeleteFile(ref file);
+		content = new byte[0];
+		DLLFileSystemDelegate.CreateFile(ref data, ref file, "a/file.txt");
+		native.object_pointer = file.object_ptr;
+		Assert.Equal(0, DLLFile.GetSize(ref native));
+		DLLFileSystemDelegate.DeleteFile(ref file);
 		DLLFileSystemDelegate.CreateFile(ref data, ref file, "other.txt");
 		Assert.Equal(IntPtr.Zero, file.object_ptr);
 		DLLFileSystemDelegate.Delete(ref data);

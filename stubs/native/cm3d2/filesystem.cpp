@@ -235,6 +235,7 @@ public:
 		if(!Exists(name) || malloc_file == nullptr || create_file == nullptr) return nullptr;
 		File* file = new File();
 		file->bytes.resize(std::max<int32_t>(0, malloc_file(managed_id, name.c_str())));
+		file->bytes.reserve(1); // the callback gets a buffer that is not null, also for an empty file
 		create_file(managed_id, name.c_str(), file->bytes.data());
 		return file;
 	}
