@@ -105,7 +105,9 @@ public class DeviceTests
 			while (!DLLMonitorData.IsMonitorPrimary(monitors, primary)) primary++;
 			width = DLLMonitorData.GetMonitorWidth(monitors, primary);
 			height = DLLMonitorData.GetMonitorHeight(monitors, primary);
-			return DllBase.GetNativeStringToUtf8((p, size) => DLLMonitorData.GetMonitorName(monitors, primary, p, size));
+			string name = DllBase.GetNativeStringToUtf8((p, size) => DLLMonitorData.GetMonitorName(monitors, primary, p, size));
+			Assert.Equal("", DllBase.GetNativeStringToUtf8((p, size) => DLLMonitorData.GetMonitorName(monitors, -1, p, size)));
+			return name;
 		}
 		finally
 		{

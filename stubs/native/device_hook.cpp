@@ -207,10 +207,12 @@ EXPORT int32_t GetMonitorCount(void* data) { return int32_t(static_cast<std::vec
 
 EXPORT void GetMonitorName(void* data, int32_t no, char* dest, int32_t size)
 {
+	// A number out of range gives an empty name.
 	const Monitor* monitor = MonitorAt(data, no);
-	if(monitor == nullptr || dest == nullptr || size <= 0) return;
-	int32_t n = std::min<int32_t>(int32_t(monitor->name.size()), size - 1);
-	std::memcpy(dest, monitor->name.data(), n);
+	if(dest == nullptr || size <= 0) return;
+	const std::string name = monitor != nullptr ? monitor->name : "";
+	int32_t n = std::min<int32_t>(int32_t(name.size()), size - 1);
+	std::memcpy(dest, name.data(), n);
 	dest[n] = 0;
 }
 
