@@ -155,12 +155,8 @@ struct Scenario {
 		if(stack.empty()) return;
 		Place place = stack.back();
 		stack.pop_back();
-		if(place.file.empty()) {
-			file.clear();
-			lines = string_lines;
-		} else if(place.file != file) {
-			Open(place.file);
-		}
+		if(place.file.empty()) Start("", string_lines);
+		else if(place.file != file) Open(place.file);
 		line = place.line;
 		pos = place.pos;
 		label = place.label;
