@@ -97,7 +97,7 @@ public class KagTagSupport : IDisposable
 	{
 		if (is_disposed_) return;
 
-		result_.Dispose();
+		result_?.Dispose();
 
 		is_disposed_ = true;
 	}

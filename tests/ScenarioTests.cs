@@ -73,6 +73,9 @@ public class ScenarioTests : IDisposable
 
 		kag.LoadScenario("start.ks");
 		Assert.Equal("", kag.GetCurrentLabel());
+
+		// A tag support made with no native tag has no result to release.
+		new KagTagSupport().Dispose();
 	}
 
 	[Fact]
