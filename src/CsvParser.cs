@@ -206,14 +206,16 @@ public class CsvParser : ACsvParser
 			return UnityEngine.Vector3.zero;
 		}
 		// Needs exactly three parts, such as "1.5,0,-2" with ','. Each part goes through
-		// float.Parse, which follows the current culture and throws on text that is not a number.
+		// float.Parse with the invariant culture, so '.' is the decimal separator on every system;
+		// it throws on text that is not a number.
 		string[] split_str = str.Split(separator);
 		if(split_str.Length != 3)
 		{
 			UnityEngine.Debug.LogError("[" + cell_x + "," + cell_y + "]Vector3形式ではありません");
 			return UnityEngine.Vector3.zero;
 		}
-		return new UnityEngine.Vector3(float.Parse(split_str[0]), float.Parse(split_str[1]), float.Parse(split_str[2]));
+		System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+		return new UnityEngine.Vector3(float.Parse(split_str[0], invariant), float.Parse(split_str[1], invariant), float.Parse(split_str[2], invariant));
 	}
 
 	/// <summary>

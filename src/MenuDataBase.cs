@@ -129,9 +129,9 @@ public class MenuDataBase : IDisposable {
 
 	public float GetPriority() {
 		var	text	= Marshal.PtrToStringAnsi( DLLMenuDataBase.GetPriorityText( ref data_ ) );
-		// Missing or empty text counts as 0. float.Parse uses the current culture, so "1.5" reads
-		// as 1.5 only where '.' is the decimal separator.
-		return string.IsNullOrEmpty( text ) ? 0.0f : float.Parse( text );
+		// Missing or empty text counts as 0. The text is read with the invariant culture, so "1.5"
+		// reads as 1.5 whatever the system's decimal separator is.
+		return string.IsNullOrEmpty( text ) ? 0.0f : float.Parse( text, System.Globalization.CultureInfo.InvariantCulture );
 	}
 
 	public bool GetIsMan() {

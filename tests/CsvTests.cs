@@ -8,7 +8,7 @@ public class CsvTests
 	{
 		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		string dir = Capture.TempDir();
-		string text = "名前,\"a,b\",12\r\n1.5,TRUE,\"1,2,3\"\n\"x\"\"y\nz\",abc,\"1,2\",0\n";
+		string text = "名前,\"a,b\",12\r\n1.5,TRUE,\"1.5,2,3\"\n\"x\"\"y\nz\",abc,\"1,2\",0\n";
 		byte[] broken = { (byte)'A', 0x82, (byte)'\n' };
 		File.WriteAllBytes(Path.Combine(dir, "table.csv"), [.. Encoding.GetEncoding(932).GetBytes(text), .. broken]);
 		File.WriteAllBytes(Path.Combine(dir, "empty.csv"), new byte[0]);
@@ -46,7 +46,9 @@ public class CsvTests
 			Assert.Null(csv.GetCellAsBinary(9, 9));
 
 			UnityEngine.Vector3 v = csv.GetCellAsVector3(2, 1);
-			Assert.Equal((1f, 2f, 3f), (v.x, v.y, v.z));
+			Assert.Equal((1.5f, 2f, 3f), (v.x, v.y, v.z));
+			// The parts are read the same under a culture whose decimal separator is a comma.
+			CommaDecimalCulture.Run(() => Assert.Equal(1.5f, csv.GetCellAsVector3(2, 1).x));
 			string err = Capture.Stderr(() => v = csv.GetCellAsVector3(2, 2));
 			Assert.Contains("[2,2]Vector3形式ではありません", err);
 			Assert.Equal(0f, v.x);

@@ -49,6 +49,8 @@ public class DataFileTests
 		Assert.Equal(("Menu A", "item info", "hair", 1), (db.GetMenuName(), db.GetItemInfoText(), db.GetCategoryMpnText(), db.GetCategoryMpn()));
 		Assert.Equal((2, "color_a.menu", 7), (db.GetColorSetMpn(), db.GetMenuNameInColorSet(), db.GetMultiColorId()));
 		Assert.Equal(("icon_a.tex", "save_a", 1.5f, true, true), (db.GetIconS(), db.GetSaveItem(), db.GetPriority(), db.GetBoDelOnly(), db.GetIsMan()));
+		// The priority text is read the same under a culture whose decimal separator is a comma.
+		CommaDecimalCulture.Run(() => Assert.Equal(1.5f, db.GetPriority()));
 		Assert.Equal("base.menu", db.GetParentMenuFileName());
 
 		db.SetIndex(Array.IndexOf(names, "base.menu"));

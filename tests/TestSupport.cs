@@ -54,3 +54,17 @@ public static class Capture
 		return dir;
 	}
 }
+
+/// <summary>Runs an action under a culture whose decimal separator is a comma.</summary>
+public static class CommaDecimalCulture
+{
+	public static void Run(Action action)
+	{
+		System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		(comma.NumberFormat.NumberDecimalSeparator, comma.NumberFormat.NumberGroupSeparator) = (",", ".");
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try { action(); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = saved; }
+	}
+}
