@@ -66,9 +66,11 @@ public static class NDebug
 	/// </remarks>
 	public static void Warning( string message )
 	{
-		// Frame 1 is the direct caller. Through the bool overloads, that is the overload itself,
-		// not its caller. Without debug symbols the file name is null and the line is 0.
-		var st = new System.Diagnostics.StackFrame( 1, true );
+		// Frames inside NDebug are skipped, so through the bool overloads the file and line are
+		// still the caller's. Without debug symbols the file name is null and the line is 0.
+		int skip = 1;
+		while( new System.Diagnostics.StackFrame( skip ).GetMethod()?.DeclaringType == typeof( NDebug ) ) ++skip;
+		var st = new System.Diagnostics.StackFrame( skip, true );
 		string fileName = st.GetFileName();
 		int line = st.GetFileLineNumber();
         string caption = "Warning";
@@ -164,8 +166,11 @@ public static class NDebug
 	{
 		{
 			// This overload always reports. With nothrow true it logs, shows the dialog and
-			// pauses, then returns without quitting or throwing.
-			System.Diagnostics.StackFrame st = new System.Diagnostics.StackFrame(1, true);
+			// pauses, then returns without quitting or throwing. Frames inside NDebug are skipped,
+			// so through the bool overloads the file and line are still the caller's.
+			int skip = 1;
+			while( new System.Diagnostics.StackFrame( skip ).GetMethod()?.DeclaringType == typeof( NDebug ) ) ++skip;
+			System.Diagnostics.StackFrame st = new System.Diagnostics.StackFrame(skip, true);
 			string fileName = st.GetFileName();
 			int line = st.GetFileLineNumber();
             string caption = "Error";
