@@ -24,49 +24,49 @@ public class DLLAnmParse
     }
 
 
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern void DLL_AnmParse_New(ref AnmClassData dest);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern void DLL_AnmParse_Delete(ref AnmClassData data);
 
     /// <summary>
     /// bool parameters and returns use default marshalling as a 4-byte Win32 BOOL.
     /// </summary>
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern bool DLL_AnmParse_Open(ref AnmClassData data, IntPtr file_system_data,bool load_l_mune_anime,bool load_r_mune_anime,bool no_chara);
     /// <summary>
     /// src must point at src_size readable bytes for the duration of the call.
     /// </summary>
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern bool DLL_AnmParse_OpenByte(ref AnmClassData data, IntPtr src, int src_size, bool load_l_mune_anime, bool load_r_mune_anime, bool no_chara);
 
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern void DLL_AnmParse_Clear(ref AnmClassData data);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern bool DLL_AnmParse_IsValid(ref AnmClassData data);
 
     //AnimationCurveDataList
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern IntPtr DLL_AnmParse_GetAnimationCurveDataList(ref AnmClassData data);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern int DLL_AnmParse_AnimationCurveDataList_Size(IntPtr curve_datalist);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern IntPtr DLL_AnmParse_AnimationCurveDataList_At(IntPtr curve_datalist, int pos);
     //AnimationCurveData
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern IntPtr DLL_AnmParse_AnimationCurveData_GetPath(IntPtr curve_data);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern int DLL_AnmParse_AnimationCurveData_ComID(IntPtr curve_data);
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern IntPtr DLL_AnmParse_AnimationCurveData_KeyFrameList(IntPtr curve_data);
     //KeyFrameList
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern int DLL_AnmParse_KeyFrameList_Size(IntPtr key_framelist);
     /// <summary>
     /// Keep pos below KeyFrameList_Size. dest is filled in place, so one struct can be reused for
     /// every key.
     /// </summary>
-    [DllImport("cm3d2")]
+    [DllImport(DllBase.dllName)]
     private static extern void DLL_AnmParse_KeyFrameList_At(IntPtr key_framelist, int pos, ref AnmKeyFrame dest);
 
 

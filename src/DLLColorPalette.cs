@@ -35,55 +35,55 @@ public class DLLColorPalette
     /// Returns a native handle that the other calls here take as device or device_data; release it
     /// with DeleteDeviceData, since the garbage collector does not track it.
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "CreateDeviceData")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "CreateDeviceData")]
     public static extern System.IntPtr CreateDeviceData();
 
     /// <summary>
     /// After this call the handle must not be passed to any other call in this class.
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DeleteDeviceData")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DeleteDeviceData")]
     public static extern void DeleteDeviceData(System.IntPtr device_data);
 
     /// <summary>
     /// カラーテーブルを指定のテクスチャに書き込みます。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_WriteColorTableToTexture")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_WriteColorTableToTexture")]
     private static extern void DLL_Color_WriteColorTableToTexture(System.IntPtr device, ref DllHslParam hsl_param, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// カラーテーブルを指定のテクスチャに書き込みます。影用。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_WriteColorShadowTableToTexture")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_WriteColorShadowTableToTexture")]
     private static extern void DLL_Color_WriteColorShadowTableToTexture(System.IntPtr device, ref DllHslParam hsl_param, ref DllHslParam hsl_shadow_param, int shadow_threshold, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// ピクセルデータを指定テクスチャにコピー時、カラー変更を行います。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_ConvertColor")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_ConvertColor")]
     private static extern void DLL_Color_ConvertColor(System.IntPtr device_data, ref DllHslParam hsl_param, System.IntPtr pixel_data, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// ピクセルデータを指定テクスチャにコピー時、カラー変更を行います。範囲指定あり。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_ConvertColorRect")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_ConvertColorRect")]
     private static extern void DLL_Color_ConvertColorRect(System.IntPtr device_data, ref DllHslParam hsl_param, System.IntPtr pixel_data, ref Rect rect, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// ピクセルデータを指定テクスチャにコピー時、カラー変更を行います。影付き
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_ConvertColorShadow")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_ConvertColorShadow")]
     private static extern void DLL_Color_ConvertColorShadow(System.IntPtr device_data, ref DllHslParam hsl_param, ref DllHslParam hsl_shadow_param, int shadow_threshold, System.IntPtr pixel_data, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// ピクセルデータを指定テクスチャにコピー時、カラー変更を行います。影付き、範囲指定あり。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_ConvertColorShadowRect")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_ConvertColorShadowRect")]
     private static extern void DLL_Color_ConvertColorShadowRect(System.IntPtr device_data, ref DllHslParam hsl_param, ref DllHslParam hsl_shadow_param, int shadow_threshold, System.IntPtr pixel_data, ref Rect rect, System.IntPtr dest_texture_ptr);
 
     /// <summary>
     /// テクスチャからデータを取り出す。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "DLL_Color_CreateByteDataFromTexture")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DLL_Color_CreateByteDataFromTexture")]
     private static extern int DLL_Color_CreateByteDataFromTexture(System.IntPtr device, System.IntPtr texture_ptr, System.IntPtr dest);
 
     /// <summary>

@@ -9,61 +9,61 @@ public class DLLCsvParser
     /// The parser is a native object behind an IntPtr; each Create must be matched by one
     /// DeleteCsvParser.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_CreateCsvParser")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_CreateCsvParser")]
     private static extern System.IntPtr DLL_CSV_CreateCsvParser();
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_DeleteCsvParser")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_DeleteCsvParser")]
     private static extern void DLL_CSV_DeleteCsvParser(System.IntPtr obj_ptr);
 
     /// <summary>
     /// Takes the pointer from DLLFileSystem.GetInterfaceFileSystemWidePointer, not a path, so the
     /// file system must outlive the Open call.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_Open")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_Open")]
     private static extern bool DLL_CSV_Open(System.IntPtr obj_ptr, System.IntPtr interfacefile_pointer);
 
     /// <summary>
     /// The binary and string getters write into a caller-owned buffer of dest_buff_size bytes; size
     /// it first with GetDataSizeBinary or GetDataSizeString for the same cell.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetCellAsBinary")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetCellAsBinary")]
     private static extern void DLL_CSV_GetCellAsBinary(System.IntPtr obj_ptr, int cell_x, int cell_y, System.IntPtr dest, int dest_buff_size);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetCellAsString")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetCellAsString")]
     private static extern void DLL_CSV_GetCellAsString(System.IntPtr obj_ptr, int cell_x, int cell_y, System.IntPtr dest, int dest_buff_size);
 
     /// <summary>
     /// These getters take x as the column and y as the row; check IsCellToExistData first so a
     /// blank cell is not read as a value.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetCellBool")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetCellBool")]
     private static extern bool DLL_CSV_GetCellBool(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetCellAsInteger")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetCellAsInteger")]
     private static extern int DLL_CSV_GetCellAsInteger(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetCellAsReal")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetCellAsReal")]
     private static extern float DLL_CSV_GetCellAsReal(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetDataSizeBinary")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetDataSizeBinary")]
     private static extern int DLL_CSV_GetDataSizeBinary(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetDataSizeString")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetDataSizeString")]
     private static extern int DLL_CSV_GetDataSizeString(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_IsCellToExistData")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_IsCellToExistData")]
     private static extern bool DLL_CSV_IsCellToExistData(System.IntPtr obj_ptr, int cell_x, int cell_y);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_IsValid")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_IsValid")]
     private static extern bool DLL_CSV_IsValid(System.IntPtr obj_ptr);
 
     /// <summary>
     /// Use these maxima as loop bounds; whether they are inclusive is decided by the native side.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetMaxCellX")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetMaxCellX")]
     private static extern int DLL_CSV_GetMaxCellX(System.IntPtr obj_ptr);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_CSV_GetMaxCellY")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_CSV_GetMaxCellY")]
     private static extern int DLL_CSV_GetMaxCellY(System.IntPtr obj_ptr);
 
 

@@ -9,27 +9,27 @@ public class DLLEnumData
     /// <summary>
     /// Create and Delete must be paired, because the enum table lives in native memory.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_EnumData_CreateEnumData")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_EnumData_CreateEnumData")]
     private static extern System.IntPtr DLL_EnumData_CreateEnumData();
 
-    [DllImport("cm3d2", EntryPoint = "DLL_EnumData_DeleteEnumData")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_EnumData_DeleteEnumData")]
     private static extern void DLL_EnumData_DeleteEnumData(System.IntPtr data_ptr);
 
     /// <summary>
     /// name is marshalled as ANSI. The bool result reports whether the member was added, so check
     /// it when an id or name may already be present.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_EnumData_AddMember")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_EnumData_AddMember")]
     private static extern bool DLL_EnumData_AddMember(System.IntPtr data_ptr, int id, [In][MarshalAs(UnmanagedType.LPStr)] string name);
 
     /// <summary>
     /// Removes by name; RemoveMenberAtNumber removes by id. Both return false when nothing was
     /// removed, as the native side reports. The spelling must match the DLL export.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_EnumData_RemoveMenberAtText")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_EnumData_RemoveMenberAtText")]
     private static extern bool DLL_EnumData_RemoveMenberAtText(System.IntPtr data_ptr, [In][MarshalAs(UnmanagedType.LPStr)] string name);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_EnumData_RemoveMenberAtNumber")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_EnumData_RemoveMenberAtNumber")]
     private static extern bool DLL_EnumData_RemoveMenberAtNumber(System.IntPtr data_ptr, int id);
 
 

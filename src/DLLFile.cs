@@ -17,29 +17,29 @@ public class DLLFile
         public System.IntPtr object_pointer;
     }
 
-    [DllImport("cm3d2", EntryPoint = "DLL_File_IsValid")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_IsValid")]
     private static extern bool DLL_File_IsValid(ref Data data);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_File_SetSeek")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_SetSeek")]
     private static extern bool DLL_File_SetSeek(ref Data data, long seek, bool absolute_move);
 
     /// <summary>
     /// The return value can be less than read_size near the end of the file; dest must hold at
     /// least read_size bytes.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_File_Read")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_Read")]
     private static extern long DLL_File_Read(ref Data data, System.IntPtr dest, long read_size);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_File_GetTell")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_GetTell")]
     private static extern long DLL_File_GetTell(ref Data data);
 
     /// <summary>
     /// Sizes and offsets are long (64-bit), so files over 2 GB can be handled.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_File_GetSize")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_GetSize")]
     private static extern long DLL_File_GetSize(ref Data data);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_File_CloseFile")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_File_CloseFile")]
     private static extern void DLL_File_CloseFile(ref Data data);
 
     public static bool IsValid(ref Data data)

@@ -29,80 +29,80 @@ public class DLLFileSystem
         public System.IntPtr data;
     }
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_CreateFileSystemWindows")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_CreateFileSystemWindows")]
     private static extern void DLL_FileSystem_CreateFileSystemWindows(ref Data data);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_CreateFileSystemArchive")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_CreateFileSystemArchive")]
     private static extern void DLL_FileSystem_CreateFileSystemArchive(ref Data data);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_SetBaseDirectory")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_SetBaseDirectory")]
     private static extern bool DLL_FileSystem_SetBaseDirectory(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string path);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AddFolder")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AddFolder")]
     private static extern bool DLL_FileSystem_AddFolder(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_str);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AddArchive")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AddArchive")]
     private static extern bool DLL_FileSystem_AddArchive(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string path);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AddAutoPath")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AddAutoPath")]
     private static extern bool DLL_FileSystem_AddAutoPath(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string path);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AddAutoPathForAllFolder")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AddAutoPathForAllFolder")]
     private static extern void DLL_FileSystem_AddAutoPathForAllFolder(ref Data data);
 
     /// <summary>
     /// These act globally, not on any single Data instance, and affect every file system.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AddPatchDecryptPreferredSearchDirectory")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AddPatchDecryptPreferredSearchDirectory")]
     private static extern void DLL_FileSystem_AddPatchDecryptPreferredSearchDirectory([In][MarshalAs(UnmanagedType.LPStr)] string path);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_ClearPatchDecryptPreferredSearchDirectory")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_ClearPatchDecryptPreferredSearchDirectory")]
     private static extern void DLL_FileSystem_ClearPatchDecryptPreferredSearchDirectory();
 
     /// <summary>
     /// list_type is passed as the enum's underlying int, so the AFileSystemBase.ListType values
     /// must match the native values.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_CreateList")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_CreateList")]
     private static extern void DLL_FileSystem_CreateList(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string folder_path, AFileSystemBase.ListType list_type, ref ListData dest);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_CreateExtensionList")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_CreateExtensionList")]
     private static extern void DLL_FileSystem_CreateExtensionList(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string extensionText, ref ListData dest);
 
     /// <summary>
     /// Copies entry at_num (from 0 up to size minus 1) into dest, a buffer of dest_buff_size bytes;
     /// the int returned comes from native code.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_AtList")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_AtList")]
     private static extern int DLL_FileSystem_AtList(ref ListData list_data, int at_num, System.IntPtr dest, int dest_buff_size);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_DeleteList")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_DeleteList")]
     private static extern void DLL_FileSystem_DeleteList(ref ListData list_data);
 
     /// <summary>
     /// On true, dest holds an open file that the caller must close with DLLFile.CloseFile.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_GetFile")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_GetFile")]
     private static extern bool DLL_FileSystem_GetFile(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_str, ref DLLFile.Data dest);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_IsValid")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_IsValid")]
     private static extern bool DLL_FileSystem_IsValid(ref Data data);
 
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_IsExistentFile")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_IsExistentFile")]
     private static extern bool DLL_FileSystem_IsExistentFile(ref Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_str);
 
     /// <summary>
     /// Call this after every file, list and CSV parser that uses this file system is finished with
     /// it.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_DeleteFileSystem")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_DeleteFileSystem")]
     private static extern void DLL_FileSystem_DeleteFileSystem(ref Data data);
 
     /// <summary>
     /// The pointer borrows this file system and does not own it; it is only valid until
     /// DeleteFileSystem is called.
     /// </summary>
-    [DllImport("cm3d2", EntryPoint = "DLL_FileSystem_GetInterfaceFileSystemWidePointer")]
+    [DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystem_GetInterfaceFileSystemWidePointer")]
     private static extern System.IntPtr DLL_FileSystem_GetInterfaceFileSystemWidePointer(ref Data data);
 
 

@@ -40,22 +40,22 @@ public class DLLFileSystemDelegate
 
 	#region DllImport
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_Create")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_Create")]
 	private static extern void DLL_FileSystemDelegate_Create(ref DLLFileSystemDelegate.Data data, int managed_id);
 
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_Delete")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_Delete")]
 	private static extern void DLL_FileSystemDelegate_Delete(ref DLLFileSystemDelegate.Data data);
 
 
 	/// <summary>
 	/// file_data receives a native file object that must be released with DeleteFile.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_CreateFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_CreateFile")]
 	private static extern void DLL_FileSystemDelegate_CreateFile(ref DLLFileSystemDelegate.Data data, ref DLLFileSystemDelegate.FileData file_data, [In][MarshalAs(UnmanagedType.LPStr)] string file_path);
 
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_DeleteFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_DeleteFile")]
 	private static extern void DLL_FileSystemDelegate_DeleteFile(ref DLLFileSystemDelegate.FileData file_data);
 
 
@@ -63,19 +63,19 @@ public class DLLFileSystemDelegate
 	/// The three callbacks are called from native code, so the delegates must be kept referenced
 	/// while this file system is in use.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_SetCallBackForIsExistent")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_SetCallBackForIsExistent")]
 	private static extern void DLL_FileSystemDelegate_SetCallBackForIsExistent(ref DLLFileSystemDelegate.Data data, FunctionCallBackIsExistent callback);
 
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_SetCallBackForMallocFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_SetCallBackForMallocFile")]
 	private static extern void DLL_FileSystemDelegate_SetCallBackForMallocFile(ref DLLFileSystemDelegate.Data data, FunctionCallBackMallocFile callback);
 
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_SetCallBackForCreateFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_SetCallBackForCreateFile")]
 	private static extern void DLL_FileSystemDelegate_SetCallBackForCreateFile(ref DLLFileSystemDelegate.Data data, FunctionCallCreateFile callback);
 
 
-	[DllImport("cm3d2", EntryPoint = "DLL_FileSystemDelegate_Test")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_FileSystemDelegate_Test")]
 	private static extern IntPtr DLL_FileSystemDelegate_Test(ref DLLFileSystemDelegate.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string str);
 	#endregion
 

@@ -50,148 +50,148 @@ public class DLLKagScript
 
 	#region DllImport
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetUniqueIDFromBasicKagScriptPtr")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetUniqueIDFromBasicKagScriptPtr")]
 	private static extern ulong DLL_KAG_GetUniqueIDFromBasicKagScriptPtr(IntPtr basic_kagscript_ptr);
 
 	/// <summary>
 	/// Creation needs a script data handle from DLLTJSScript, so that object must exist first and
 	/// outlive this one.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_Create")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_Create")]
 	private static extern void DLL_KAG_Create(ref DLLTJSScript.Data tjs_data, ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_Delete")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_Delete")]
 	private static extern void DLL_KAG_Delete(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_ClearCallStack")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_ClearCallStack")]
 	private static extern void DLL_KAG_ClearCallStack(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetCallStackDepth")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetCallStackDepth")]
 	private static extern int DLL_KAG_GetCallStackDepth(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetRCallStackDepth")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetRCallStackDepth")]
 	private static extern int DLL_KAG_GetRCallStackDepth(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetFileSystem")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetFileSystem")]
 	private static extern void DLL_KAG_SetFileSystem(ref DLLKagScript.Data data, IntPtr file_system_native_pointer);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetReplaceFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetReplaceFunction")]
 	private static extern void DLL_KAG_SetReplaceFunction(ref DLLKagScript.Data data, DLLKagScript.ReplaceCallBack call_back);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnScenarioLoadFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnScenarioLoadFunction")]
 	private static extern void DLL_KAG_SetOnScenarioLoadFunction(ref DLLKagScript.Data data, DLLKagScript.OnScenarioLoadCallBack call_back);
 
 	/// <summary>
 	/// Call and RCall hooks reuse the scenario-load delegate shape, receiving file and label names.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnCallFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnCallFunction")]
 	private static extern void DLL_KAG_SetOnCallFunction(ref DLLKagScript.Data data, DLLKagScript.OnScenarioLoadCallBack call_back);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnRCallFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnRCallFunction")]
 	private static extern void DLL_KAG_SetOnRCallFunction(ref DLLKagScript.Data data, DLLKagScript.OnScenarioLoadCallBack call_back);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnReturnFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnReturnFunction")]
 	private static extern void DLL_KAG_SetOnReturnFunction(ref DLLKagScript.Data data, DLLKagScript.OnReturnCallBack call_back);
 
 	/// <summary>
 	/// RReturn also uses the scenario-load shape, so it gets a label name where Return gets a line
 	/// number.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnRReturnFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnRReturnFunction")]
 	private static extern void DLL_KAG_SetOnRReturnFunction(ref DLLKagScript.Data data, DLLKagScript.OnScenarioLoadCallBack call_back);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetKey")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetKey")]
 	private static extern ulong DLL_KAG_GetKey(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string tag_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_AddTag")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_AddTag")]
 	private static extern ulong DLL_KAG_AddTag(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string tag_name, DLLKagScript.KagCallBack call_back_del);
 
 	/// <summary>
 	/// Without a return MarshalAs the bool is marshalled as a four-byte value, unlike KagCallBack,
 	/// which declares U1.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_RemoveTag")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_RemoveTag")]
 	private static extern bool DLL_KAG_RemoveTag(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string tag_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_SetOnLabelCallBackFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_SetOnLabelCallBackFunction")]
 	private static extern void DLL_KAG_SetOnLabelCallBackFunction(ref DLLKagScript.Data data, OnLabelCallBack call_back_delgate);
 
 	/// <summary>
 	/// Strings are marshalled as LPStr, the ANSI code page, while the file system callbacks receive
 	/// UTF-8 pointers; non-ASCII names may differ between the two paths.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_LoadScenario")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_LoadScenario")]
 	private static extern void DLL_KAG_LoadScenario(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_LoadScenarioString")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_LoadScenarioString")]
 	private static extern void DLL_KAG_LoadScenarioString(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string scenario_str);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GoToLabel")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GoToLabel")]
 	private static extern void DLL_KAG_GoToLabel(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string label_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TextClear")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TextClear")]
 	private static extern void DLL_KAG_TextClear(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_Exec")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_Exec")]
 	private static extern bool DLL_KAG_Exec(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_ClearScnearioCache")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_ClearScnearioCache")]
 	private static extern void DLL_KAG_ClearScnearioCache(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_IsExecScenario")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_IsExecScenario")]
 	private static extern bool DLL_KAG_IsExecScenario(ref DLLKagScript.Data data);
 
 	/// <summary>
 	/// dest is a caller-allocated buffer of dest_buff_size bytes that the native side fills with a
 	/// string; the caller allocates and frees it.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetStoragename")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetStoragename")]
 	private static extern void DLL_KAG_GetStoragename(ref DLLKagScript.Data data, IntPtr dest, int dest_buff_size);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetCurrentLabel")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetCurrentLabel")]
 	private static extern void DLL_KAG_GetCurrentLabel(ref DLLKagScript.Data data, IntPtr dest, int dest_buff_size);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetCurrentLine")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetCurrentLine")]
 	private static extern int DLL_KAG_GetCurrentLine(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetText")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetText")]
 	private static extern bool DLL_KAG_GetText(ref DLLKagScript.Data data, IntPtr dest, int dest_buff_size);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_AddFinishFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_AddFinishFile")]
 	private static extern void DLL_KAG_AddFinishFile(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetFinishFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetFinishFile")]
 	private static extern bool DLL_KAG_GetFinishFile(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_AddRecordLabel")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_AddRecordLabel")]
 	private static extern void DLL_KAG_AddRecordLabel(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name, [In][MarshalAs(UnmanagedType.LPStr)] string label_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetRecordLabel")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetRecordLabel")]
 	private static extern bool DLL_KAG_GetRecordLabel(ref DLLKagScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name, [In][MarshalAs(UnmanagedType.LPStr)] string label_name);
 
 	/// <summary>
 	/// The returned pointer owns native memory: read its size, copy it out with WriteSerializeData
 	/// into a buffer of at least that size, then free it with ReleaseSerializeData exactly once.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_CreateSerializeData")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_CreateSerializeData")]
 	private static extern IntPtr DLL_KAG_CreateSerializeData(ref DLLKagScript.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetSerializeDataSize")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetSerializeDataSize")]
 	private static extern uint DLL_KAG_GetSerializeDataSize(IntPtr serialize_ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_WriteSerializeData")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_WriteSerializeData")]
 	private static extern void DLL_KAG_WriteSerializeData(IntPtr dest, IntPtr serialize_ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_ReleaseSerializeData")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_ReleaseSerializeData")]
 	private static extern void DLL_KAG_ReleaseSerializeData(IntPtr serialize_ptr);
 
 	/// <summary>
 	/// serialize_data points at bytes written earlier by WriteSerializeData.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_Deserialize")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_Deserialize")]
 	private static extern void DLL_KAG_Deserialize(ref DLLKagScript.Data data, IntPtr serialize_data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_GetUniqueID")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_GetUniqueID")]
 	private static extern ulong DLL_KAG_GetUniqueID(ref DLLKagScript.Data data);
 
 	#endregion

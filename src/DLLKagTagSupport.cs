@@ -8,40 +8,40 @@ public class DLLKagTagSupport
 {
 	#region DllImport
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_IsValid")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_IsValid")]
 	private static extern bool DLL_KAG_TAG_IsValid(IntPtr ptr, [In][MarshalAs(UnmanagedType.LPStr)] string tag_name);
 
 	/// <summary>
 	/// var_data receives the property value as a script variant; the bool reports whether the
 	/// property was found.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetTagProperty")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetTagProperty")]
 	private static extern bool DLL_KAG_TAG_GetTagProperty(IntPtr ptr, [In][MarshalAs(UnmanagedType.LPStr)] string tag_name, ref DLLTJSVariant.Data var_data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetTagKey")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetTagKey")]
 	private static extern ulong DLL_KAG_TAG_GetTagKey(IntPtr ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetClassUniqueid")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetClassUniqueid")]
 	private static extern ulong DLL_KAG_TAG_GetClassUniqueid(IntPtr ptr);
 
 	/// <summary>
 	/// Builds the name and element list that GetListCount, GetListNameAt and GetListElmAt read, so
 	/// call it first.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_CreateTagList")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_CreateTagList")]
 	private static extern void DLL_KAG_TAG_CreateTagList(IntPtr ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetListCount")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetListCount")]
 	private static extern int DLL_KAG_TAG_GetListCount(IntPtr ptr);
 
 	/// <summary>
 	/// no is expected within 0 to GetListCount() - 1; dest is a caller-owned buffer of
 	/// dest_buff_size bytes.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetListNameAt")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetListNameAt")]
 	private static extern void DLL_KAG_TAG_GetListNameAt(IntPtr ptr, int no, IntPtr dest, int dest_buff_size);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_KAG_TAG_GetListElmAt")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_KAG_TAG_GetListElmAt")]
 	private static extern void DLL_KAG_TAG_GetListElmAt(IntPtr ptr, int no, IntPtr dest, int dest_buff_size);
 
 	#endregion

@@ -11,39 +11,39 @@ public class DLLMonitorData
     /// The monitor list is a native snapshot; release it with DeleteMonitorData. monitor_no runs
     /// from 0 up to one less than GetMonitorCount.
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "CreateMonitorData")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "CreateMonitorData")]
     public static extern System.IntPtr CreateMonitorData();
 
-    [DllImport("device_hook", EntryPoint = "DeleteMonitorData")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "DeleteMonitorData")]
     public static extern void DeleteMonitorData(System.IntPtr monitor_data);
 
     /// <summary>
     /// モニターの数を取得。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "GetMonitorCount")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "GetMonitorCount")]
     public static extern int GetMonitorCount(System.IntPtr monitor_data);
 
     /// <summary>
     /// モニターの番号からモニター名を取ってくる。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "GetMonitorName")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "GetMonitorName")]
     public static extern void GetMonitorName(System.IntPtr monitor_data, int monitor_no, System.IntPtr dest, int dest_buff_size);
 
     /// <summary>
     /// モニターの幅を返す。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "GetMonitorWidth")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "GetMonitorWidth")]
     public static extern int GetMonitorWidth(System.IntPtr monitor_data, int monitor_no);
 
     /// <summary>
     /// モニターの高さを返す。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "GetMonitorHeight")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "GetMonitorHeight")]
     public static extern int GetMonitorHeight(System.IntPtr monitor_data, int monitor_no);
 
     /// <summary>
     /// メインモニターかどうかチェックする。
     /// </summary>
-    [DllImport("device_hook", EntryPoint = "IsMonitorPrimary")]
+    [DllImport(DllBase.dllDevoiceName, EntryPoint = "IsMonitorPrimary")]
     public static extern bool IsMonitorPrimary(System.IntPtr monitor_data, int monitor_no);
 }

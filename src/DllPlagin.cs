@@ -3,85 +3,85 @@ using System.Runtime.InteropServices;
 
 public class DLLMenuDataBase
 {
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_New")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_New")]
 	private static extern void DLL_MenuDataBase_New(ref DLLMenuDataBase.Data data, IntPtr enumDataMPN, IntPtr enumDataPartsColor);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_Delete")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_Delete")]
 	private static extern void DLL_MenuDataBase_Delete(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_StartAnalysis")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_StartAnalysis")]
 	private static extern void DLL_MenuDataBase_StartAnalysis(ref DLLMenuDataBase.Data data, IntPtr file_system_wide);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_JobFinished")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_JobFinished")]
 	private static extern bool DLL_MenuDataBase_JobFinished(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_Size")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_Size")]
 	private static extern int DLL_MenuDataBase_Size(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_SetIndex")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_SetIndex")]
 	private static extern void DLL_MenuDataBase_SetIndex(ref DLLMenuDataBase.Data data, int index);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_GetFileNameToNativeHash")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_GetFileNameToNativeHash")]
 	private static extern IntPtr DLL_MenuDataBase_GetFileNameToNativeHash(ref DLLMenuDataBase.Data data, ulong native_hash);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuDataBase_GetParentFileNameToNativeHash")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuDataBase_GetParentFileNameToNativeHash")]
 	private static extern IntPtr DLL_MenuDataBase_GetParentFileNameToNativeHash(ref DLLMenuDataBase.Data data, ulong native_hash);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetHeaderCheck")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetHeaderCheck")]
 	private static extern bool DLL_MenuParse_GetHeaderCheck(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetVersion")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetVersion")]
 	private static extern int DLL_MenuParse_GetVersion(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetNativeHash")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetNativeHash")]
 	private static extern ulong DLL_MenuParse_GetNativeHash(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetSrcFileName")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetSrcFileName")]
 	private static extern IntPtr DLL_MenuParse_GetSrcFileName(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetItemName")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetItemName")]
 	private static extern IntPtr DLL_MenuParse_GetItemName(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetCategoryName")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetCategoryName")]
 	private static extern IntPtr DLL_MenuParse_GetCategoryName(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetInfoText")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetInfoText")]
 	private static extern IntPtr DLL_MenuParse_GetInfoText(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetMenuName")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetMenuName")]
 	private static extern IntPtr DLL_MenuParse_GetMenuName(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetItemInfoText")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetItemInfoText")]
 	private static extern IntPtr DLL_MenuParse_GetItemInfoText(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetCategoryMpnText")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetCategoryMpnText")]
 	private static extern IntPtr DLL_MenuParse_GetCategoryMpnText(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetCategoryMpn")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetCategoryMpn")]
 	private static extern int DLL_MenuParse_GetCategoryMpn(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetColorSetMpn")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetColorSetMpn")]
 	private static extern int DLL_MenuParse_GetColorSetMpn(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetMenuNameInColorSet")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetMenuNameInColorSet")]
 	private static extern IntPtr DLL_MenuParse_GetMenuNameInColorSet(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetMultiColorId")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetMultiColorId")]
 	private static extern int DLL_MenuParse_GetMultiColorId(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetIconS")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetIconS")]
 	private static extern IntPtr DLL_MenuParse_GetIconS(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetSaveItem")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetSaveItem")]
 	private static extern IntPtr DLL_MenuParse_GetSaveItem(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetBoDelOnly")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetBoDelOnly")]
 	private static extern bool DLL_MenuParse_GetBoDelOnly(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetPriorityText")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetPriorityText")]
 	private static extern IntPtr DLL_MenuParse_GetPriorityText(ref DLLMenuDataBase.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_MenuParse_GetIsMan")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_MenuParse_GetIsMan")]
 	private static extern bool DLL_MenuParse_GetIsMan(ref DLLMenuDataBase.Data data);
 
 	/// <summary>
@@ -256,59 +256,59 @@ public class DLLMenuDataBase
 /// </summary>
 public class DLLSoundReaderOGG
 {
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_CreateSoundReaderOGG")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_CreateSoundReaderOGG")]
 	private static extern void DLL_OGG_CreateSoundReaderOGG(IntPtr interface_filesystem_wide, ref DLLSoundReaderOGG.Data dest);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_DeleteSoundReaderOGG")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_DeleteSoundReaderOGG")]
 	private static extern void DLL_OGG_DeleteSoundReaderOGG(ref DLLSoundReaderOGG.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_IsOpenFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_IsOpenFile")]
 	private static extern bool DLL_OGG_IsOpenFile(ref DLLSoundReaderOGG.Data data);
 
 	/// <summary>
 	/// Whether the open succeeded is not returned, so check IsOpenFile afterwards.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_OpenFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_OpenFile")]
 	private static extern void DLL_OGG_OpenFile(ref DLLSoundReaderOGG.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string file_name);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_CloseFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_CloseFile")]
 	private static extern void DLL_OGG_CloseFile(ref DLLSoundReaderOGG.Data data);
 
 	/// <summary>
 	/// The return value is the amount actually read and can be less than read_size. The caller must
 	/// size dest for read_size.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_Read")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_Read")]
 	private static extern uint DLL_OGG_Read(ref DLLSoundReaderOGG.Data data, IntPtr dest, uint read_size);
 
 	/// <summary>
 	/// Writes sample_num samples into dest and returns no count. dest must hold sample_num times
 	/// the channel count in the native sample format.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_ReadUnity")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_ReadUnity")]
 	private static extern void DLL_OGG_ReadUnity(ref DLLSoundReaderOGG.Data data, IntPtr dest, uint sample_num);
 
 	/// <summary>
 	/// absolute_move is passed through as an int flag that chooses between absolute and relative
 	/// positioning in the native code.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_SeekSample")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_SeekSample")]
 	private static extern void DLL_OGG_SeekSample(ref DLLSoundReaderOGG.Data data, uint seek_sample_pos, int absolute_move);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_GetChannels")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_GetChannels")]
 	private static extern int DLL_OGG_GetChannels(ref DLLSoundReaderOGG.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_GetSampleRate")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_GetSampleRate")]
 	private static extern int DLL_OGG_GetSampleRate(ref DLLSoundReaderOGG.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_GetSampleBit")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_GetSampleBit")]
 	private static extern int DLL_OGG_GetSampleBit(ref DLLSoundReaderOGG.Data data);
 
 	/// <summary>
 	/// Combined with GetSampleRate, this gives the duration in seconds. For example, 441000 samples
 	/// at 44100 Hz is 10 seconds.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_OGG_GetTotalSampleLengs")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_OGG_GetTotalSampleLengs")]
 	private static extern uint DLL_OGG_GetTotalSampleLengs(ref DLLSoundReaderOGG.Data data);
 
 	public static void CreateSoundReaderOGG(IntPtr interface_filesystem_wide, ref DLLSoundReaderOGG.Data dest)
@@ -401,38 +401,38 @@ public class DLLTJSVariant
 		public IntPtr object_ptr;
 	}
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_Create")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_Create")]
 	private static extern void DLL_TJSVariant_Create(ref DLLTJSVariant.Data data);
 
 	/// <summary>
 	/// Points data at an existing native variant given by ref_ptr, such as the result pointer of a
 	/// script call.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_Reference")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_Reference")]
 	private static extern void DLL_TJSVariant_Reference(ref DLLTJSVariant.Data data, IntPtr ref_ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_Delete")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_Delete")]
 	private static extern void DLL_TJSVariant_Delete(ref DLLTJSVariant.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_Clear")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_Clear")]
 	private static extern void DLL_TJSVariant_Clear(ref DLLTJSVariant.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_GetType")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_GetType")]
 	private static extern int DLL_TJSVariant_GetType(ref DLLTJSVariant.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_AsInteger")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_AsInteger")]
 	private static extern int DLL_TJSVariant_AsInteger(ref DLLTJSVariant.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_AsReal")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_AsReal")]
 	private static extern float DLL_TJSVariant_AsReal(ref DLLTJSVariant.Data data);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_AsString")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_AsString")]
 	private static extern void DLL_TJSVariant_AsString(ref DLLTJSVariant.Data data, IntPtr dest, int dest_buff_size);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_SetInteger")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_SetInteger")]
 	private static extern void DLL_TJSVariant_SetInteger(ref DLLTJSVariant.Data data, int nums);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_SetReal")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_SetReal")]
 	private static extern void DLL_TJSVariant_SetReal(ref DLLTJSVariant.Data data, float nums);
 
 	/// <summary>
@@ -440,7 +440,7 @@ public class DLLTJSVariant
 	/// not survive the call. The same applies to ExecScript, EvalScript, AddMemberFunction and
 	/// OpenFile.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJSVariant_SetString")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJSVariant_SetString")]
 	private static extern void DLL_TJSVariant_SetString(ref DLLTJSVariant.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string str);
 
 	public static void Create(ref DLLTJSVariant.Data data)
@@ -534,7 +534,7 @@ public class DLLTJSScript
 		public IntPtr object_ptr;
 	}
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_CreateTjsScriptClass")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_CreateTjsScriptClass")]
 	private static extern void DLL_TJS_CreateTjsScriptClass(IntPtr file_system_native_pointer, ref DLLTJSScript.Data data);
 
 	/// <summary>
@@ -542,39 +542,39 @@ public class DLLTJSScript
 	/// marshalling. The native library can keep calling it afterwards, so the managed delegate must
 	/// outlive this call.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_CreateTjsConsoleClass")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_CreateTjsConsoleClass")]
 	private static extern void DLL_TJS_CreateTjsConsoleClass(ref DLLTJSScript.Data data, DLLTJSScript.FunctionCallBackConsolLog callback);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_DeleteTjsScriptClass")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_DeleteTjsScriptClass")]
 	private static extern void DLL_TJS_DeleteTjsScriptClass(ref DLLTJSScript.Data data);
 
 	/// <summary>
 	/// result is a native variant pointer that receives the script's value. Pass the object_ptr of
 	/// a created DLLTJSVariant.Data.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ExecScript")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ExecScript")]
 	private static extern void DLL_TJS_ExecScript(ref DLLTJSScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string exec_str, IntPtr result);
 
 	/// <summary>
 	/// native_file_pointer is an unmanaged file handle object. No managed path is accepted here.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ExecScriptFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ExecScriptFile")]
 	private static extern void DLL_TJS_ExecScriptFile(ref DLLTJSScript.Data data, IntPtr native_file_pointer, IntPtr result);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_EvalScript")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_EvalScript")]
 	private static extern void DLL_TJS_EvalScript(ref DLLTJSScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string eval_str, IntPtr result);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_EvalScriptFile")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_EvalScriptFile")]
 	private static extern void DLL_TJS_EvalScriptFile(ref DLLTJSScript.Data data, IntPtr native_file_pointer, IntPtr result);
 
 	/// <summary>
 	/// Same rule as CreateTjsConsoleClass: the call_back delegate must stay referenced while the
 	/// function can still be called from script.
 	/// </summary>
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_AddMemberFunction")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_AddMemberFunction")]
 	private static extern ulong DLL_TJS_AddMemberFunction(ref DLLTJSScript.Data data, [In][MarshalAs(UnmanagedType.LPStr)] string function_name, DLLTJSScript.FunctionCallBack call_back);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_GetUniqueID")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_GetUniqueID")]
 	private static extern ulong DLL_TJS_GetUniqueID(ref DLLTJSScript.Data data);
 
 	public static void CreateTjsScriptClass(IntPtr file_system_native_pointer, ref DLLTJSScript.Data data)
@@ -631,16 +631,16 @@ public class DLLTJSScript
 /// </summary>
 public class DLLTJSParamAccess
 {
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ParamAccess_Size")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ParamAccess_Size")]
 	private static extern int DLL_TJS_ParamAccess_Size(IntPtr ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ParamAccess_At")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ParamAccess_At")]
 	private static extern IntPtr DLL_TJS_ParamAccess_At(IntPtr ptr, int num);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ParamAccess_GetClassUniqueId")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ParamAccess_GetClassUniqueId")]
 	private static extern ulong DLL_TJS_ParamAccess_GetClassUniqueId(IntPtr ptr);
 
-	[DllImport("cm3d2", EntryPoint = "DLL_TJS_ParamAccess_GetNameKey")]
+	[DllImport(DllBase.dllName, EntryPoint = "DLL_TJS_ParamAccess_GetNameKey")]
 	private static extern ulong DLL_TJS_ParamAccess_GetNameKey(IntPtr ptr);
 
 	public static int Size(IntPtr ptr)
