@@ -1,6 +1,6 @@
 /**
  * @file
- * @brief  Kirikaroの実行環境を利用できるようにする
+ * @brief  Kirikiriの実行環境を利用できるようにする
  * @note
  * ・TVPExecKAGArgsを呼ぶだけでは、シナリオ内のコールバック関数を利用できないので、
  *   IWinManagerを参考に、 XP3AccessorとKAGInterpreter類似の機能を持つクラスを作成しました。
@@ -525,8 +525,8 @@ public class TJSScript : IDisposable {
 	 * @param param_access 引数の情報が入った構造体
 	 * @param result_ptr 戻り値を入れたいときはこれに値を入れる("Result.SetN("); "で使用できる)
 	 * @note
-	 * Kirikaroから呼ぶことなどできないので呼び出されはしない
-	 * Kirikaroから呼ばれる時は、このクラスのpublicな静的デリゲート変数を呼ばれた時になる。
+	 * Kirikiriから呼ぶことなどできないので呼び出されはしない
+	 * Kirikiriから呼ばれる時は、このクラスのpublicな静的デリゲート変数を呼ばれた時になる。
 	 */
 	public void CallFunction( TJSParamAccess param_access, IntPtr result_ptr ) {
 		// クラスに登録した関数を登録した順にコールバクする
