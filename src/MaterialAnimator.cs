@@ -42,7 +42,7 @@ public class MaterialAnimator : MonoBehaviour
 			// This is the shared material, so the offset changes every renderer that uses it.
 			m_matTarget = renderer.sharedMaterials[ m_nMateNo ];
 			
-			m_nId	= Shader.PropertyToID( "_Main Tex_ST" );
+			m_nId	= Shader.PropertyToID( "_MainTex_ST" );
 		}
 	}
 
