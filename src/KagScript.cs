@@ -65,10 +65,9 @@ public class KagScript : IDisposable
 	public void SetFileSystem(AFileSystemBase fileSystem) { DLLKagScript.SetFileSystem(ref data_,fileSystem.NativePointerToInterfaceFileSystemWide); }
 	public void AddTagCallBack(string tag_name,KagTagCallBack call_back_function)
 	{
-		string temp = tag_name;
 		// The duplicate check uses GetKey while the entry is stored under AddTag's key, so the two
 		// must agree for lookup and removal to work. A repeated name keeps the first callback.
-		UInt64 key = DLLKagScript.GetKey(ref data_, temp);
+		UInt64 key = DLLKagScript.GetKey(ref data_, tag_name);
 		if (!tag_callbacl_list_.ContainsKey(key))
 		{
 			TagCallBackData callback_data = new TagCallBackData();
@@ -118,8 +117,7 @@ public class KagScript : IDisposable
 	/// </summary>
 	public void RemoveTagCallBack(string tag_name)
 	{
-		string temp = tag_name;
-		UInt64 key = DLLKagScript.GetKey(ref data_, temp);
+		UInt64 key = DLLKagScript.GetKey(ref data_, tag_name);
 		if (tag_callbacl_list_.ContainsKey(key))
 			tag_callbacl_list_.Remove(key);
 
@@ -127,8 +125,7 @@ public class KagScript : IDisposable
 	}
 	public UInt64 GetKey(string tag_name)
 	{
-		string temp = tag_name;
-		return DLLKagScript.GetKey(ref data_, temp);
+		return DLLKagScript.GetKey(ref data_, tag_name);
 	}
 	public void RemoveTagCallBackAll()
 	{
