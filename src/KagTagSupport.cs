@@ -72,7 +72,7 @@ public class KagTagSupport : IDisposable
 					
 					DLLKagTagSupport.GetListElmAt(object_ptr_, i, (IntPtr)p, DllBase.tmp_buff.Length);
 
-					len = 0; len = 0;
+					len = 0;
 					for (; len < DllBase.tmp_buff.Length; ++len)
 						if (DllBase.tmp_buff[len] == 0)
 							break;
