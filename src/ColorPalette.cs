@@ -90,7 +90,7 @@ public class ColorPalette
 		// holds.
 		if(0 < status.shadow_threshold)
 		{
-			DLLColorPalette.WriteColorShadowTableToTexture(dev_data, ref normal, ref shadow, (int)(status.shadow_threshold), dest_tex.GetNativeTexturePtr());
+			DLLColorPalette.WriteColorShadowTableToTexture(dev_data, ref normal, ref shadow, status.shadow_threshold, dest_tex.GetNativeTexturePtr());
 		}
 		else
 		{
@@ -128,7 +128,7 @@ public class ColorPalette
 			}
 			else
 			{
-				DLLColorPalette.ConvertColorShadow(dev_data, ref normal, ref shadow, (int)(status.shadow_threshold), (IntPtr)ptr, dest.GetNativeTexturePtr());
+				DLLColorPalette.ConvertColorShadow(dev_data, ref normal, ref shadow, status.shadow_threshold, (IntPtr)ptr, dest.GetNativeTexturePtr());
 			}
 		}
 		DLLColorPalette.DeleteDeviceData(dev_data);
@@ -172,7 +172,7 @@ public class ColorPalette
 			}
 			else
 			{
-				DLLColorPalette.ConvertColorShadowRect(dev_data, ref normal, ref shadow, (int)(status.shadow_threshold), (IntPtr)ptr, ref native_rect, dest.GetNativeTexturePtr());
+				DLLColorPalette.ConvertColorShadowRect(dev_data, ref normal, ref shadow, status.shadow_threshold, (IntPtr)ptr, ref native_rect, dest.GetNativeTexturePtr());
 			}
 		}
 		DLLColorPalette.DeleteDeviceData(dev_data);
@@ -185,16 +185,16 @@ public class ColorPalette
 	/// </summary>
 	private static void DllHslSet(Status src, ref DLLColorPalette.DllHslParam normal, ref DLLColorPalette.DllHslParam shadow)
 	{
-		normal.brightness = (int)(src.base_color.brightness - brightnessMaxNumber / 2);
-		normal.contrast   = (int)(src.base_color.contrast   - contrastMaxNumber / 2);
-		normal.hue        = (int)(src.base_color.hue);
-		normal.sat        = (int)(src.base_color.sat);
+		normal.brightness = src.base_color.brightness - brightnessMaxNumber / 2;
+		normal.contrast   = src.base_color.contrast   - contrastMaxNumber / 2;
+		normal.hue        = src.base_color.hue;
+		normal.sat        = src.base_color.sat;
 		// Without a shadow threshold the shadow struct stays zeroed.
 		if (src.IsShadow()) {
-			shadow.brightness = (int)(src.shadow_color.brightness - brightnessMaxNumber / 2);
-			shadow.contrast   = (int)(src.shadow_color.contrast   - contrastMaxNumber / 2);
-			shadow.hue        = (int)(src.shadow_color.hue);
-			shadow.sat        = (int)(src.shadow_color.sat);
+			shadow.brightness = src.shadow_color.brightness - brightnessMaxNumber / 2;
+			shadow.contrast   = src.shadow_color.contrast   - contrastMaxNumber / 2;
+			shadow.hue        = src.shadow_color.hue;
+			shadow.sat        = src.shadow_color.sat;
 		}
 	}
 
