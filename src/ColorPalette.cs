@@ -28,7 +28,7 @@ public class ColorPalette
 		/// Clamped to 0..255. 0 turns shadow tones off, and any higher value selects the shadow
 		/// path.
 		/// </summary>
-		public int shadow_threshold {get{return shadow_threshold_;} set{shadow_threshold_ = Math.Min(Math.Max(0, value), 255);}}
+		public int shadow_threshold {get{return shadow_threshold_;} set{shadow_threshold_ = Math.Min(Math.Max(0, value), shadowRateMaxNumber);}}
 
 		#region 通常色
 		public class Common
