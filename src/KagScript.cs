@@ -68,13 +68,13 @@ public class KagScript : IDisposable
 		// The duplicate check uses GetKey while the entry is stored under AddTag's key, so the two
 		// must agree for lookup and removal to work. A repeated name keeps the first callback.
 		UInt64 key = DLLKagScript.GetKey(ref data_, tag_name);
-		if (!tag_callbacl_list_.ContainsKey(key))
+		if (!tag_callback_list_.ContainsKey(key))
 		{
 			TagCallBackData callback_data = new TagCallBackData();
 			callback_data.delegate_object = new KagTagCallBack(call_back_function);
 			callback_data.target_tag_key = DLLKagScript.AddTag(ref data_, tag_name, static_kag_event_call_back_.delegate_object);
 			callback_data.tag_name = tag_name;
-			tag_callbacl_list_.Add(callback_data.target_tag_key, callback_data);
+			tag_callback_list_.Add(callback_data.target_tag_key, callback_data);
 		}
 		else
 		{
@@ -86,7 +86,7 @@ public class KagScript : IDisposable
 		replace_callback_ = new ReplaceCallBack(call_back_function);
 	}
 
-	public void SetOnLabelCallBack(OnLabelCallBack call_back_function) { on_lbel_callback_ = new OnLabelCallBack(call_back_function); }
+	public void SetOnLabelCallBack(OnLabelCallBack call_back_function) { on_label_callback_ = new OnLabelCallBack(call_back_function); }
 	public void SetOnCallCallBack(OnScenarioLoadCallBack call_back_function)
 	{
 		// The native hook is detached before being set again. ClearOnCallCallBack stops native
@@ -118,8 +118,8 @@ public class KagScript : IDisposable
 	public void RemoveTagCallBack(string tag_name)
 	{
 		UInt64 key = DLLKagScript.GetKey(ref data_, tag_name);
-		if (tag_callbacl_list_.ContainsKey(key))
-			tag_callbacl_list_.Remove(key);
+		if (tag_callback_list_.ContainsKey(key))
+			tag_callback_list_.Remove(key);
 
 		DLLKagScript.RemoveTag(ref data_, tag_name);
 	}
@@ -130,9 +130,9 @@ public class KagScript : IDisposable
 	public void RemoveTagCallBackAll()
 	{
 		// RemoveTag does not touch the dictionary, so it can be iterated before Clear.
-		foreach (var target in tag_callbacl_list_)
+		foreach (var target in tag_callback_list_)
 			DLLKagScript.RemoveTag(ref data_, target.Value.tag_name);
-		tag_callbacl_list_.Clear();
+		tag_callback_list_.Clear();
 	}
 
 	public void LoadScenario(string file_name)
@@ -246,9 +246,9 @@ public class KagScript : IDisposable
 	{
 		// Unregistered keys return false. prev_tag_name changes only after the callback returns,
 		// so inside it the property still names the previous tag.
-		if (tag_callbacl_list_.ContainsKey(tag_key))
+		if (tag_callback_list_.ContainsKey(tag_key))
 		{
-			var callback_data = tag_callbacl_list_[tag_key];
+			var callback_data = tag_callback_list_[tag_key];
 			bool result = callback_data.delegate_object(support_class);
 			prev_tag_name_ = callback_data.tag_name;
 			return result;
@@ -284,8 +284,8 @@ public class KagScript : IDisposable
 
 	public void CallOnLabelEvent(bool readed)
 	{
-		if (on_lbel_callback_ != null)
-			on_lbel_callback_(readed);
+		if (on_label_callback_ != null)
+			on_label_callback_(readed);
 	}
 	public void CallOnCallEvent([In] string file_name, [In]string label_name)
 	{
@@ -317,7 +317,7 @@ public class KagScript : IDisposable
 
 	private string prev_tag_name_ = "";
 	// コールバック関数
-	private OnLabelCallBack on_lbel_callback_ = null;
+	private OnLabelCallBack on_label_callback_ = null;
 	private ReplaceCallBack replace_callback_ = null;
 	private OnScenarioLoadCallBack on_call_callback_ = null;
 	private OnScenarioLoadCallBack on_rcall_callback_ = null;
@@ -350,7 +350,7 @@ public class KagScript : IDisposable
 		KagEvent.RemoveInstance(this.GetUniqueID());
 		static_kag_event_call_back_.Free();
 		static_onlabel_event_call_back_.Free();
-		tag_callbacl_list_.Clear();
+		tag_callback_list_.Clear();
 		DLLKagScript.Delete(ref data_);
 
 		is_disposed_ = true;
@@ -368,7 +368,7 @@ public class KagScript : IDisposable
 		public UInt64 target_tag_key;
 		public string tag_name;
 	}
-	private Dictionary<UInt64, TagCallBackData> tag_callbacl_list_ = new Dictionary<UInt64, TagCallBackData>();
+	private Dictionary<UInt64, TagCallBackData> tag_callback_list_ = new Dictionary<UInt64, TagCallBackData>();
 
 	// ネイティブ向け
 	private DelegateHandleSet<DLLKagScript.KagCallBack> static_kag_event_call_back_ = new DelegateHandleSet<DLLKagScript.KagCallBack>();

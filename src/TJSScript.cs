@@ -305,7 +305,7 @@ public class TJSScript : IDisposable {
 	private DelegateHandleSet< DLLTJSScript.FunctionCallBack >				static_tjs_function_call_back_	= new DelegateHandleSet<DLLTJSScript.FunctionCallBack>();
 	
 	/// <summary> ユーザー開発のコールバック / name_key /// </summary>
-	private Dictionary< UInt64, FunctionCallBackData >						function_callbacl_list_			= new Dictionary<UInt64, FunctionCallBackData>();
+	private Dictionary< UInt64, FunctionCallBackData >						function_callback_list_			= new Dictionary<UInt64, FunctionCallBackData>();
 
 	//=========================================================================
 	// 変数
@@ -425,7 +425,7 @@ public class TJSScript : IDisposable {
 		// Every function registers the same static entry point. The returned name key tells them
 		// apart in CallFunction, and a key already present makes Add throw.
 		set.function_name_key	= DLLTJSScript.AddMemberFunction( ref data_, function_name, static_tjs_function_call_back_.delegate_object );
-		function_callbacl_list_.Add( set.function_name_key, set );
+		function_callback_list_.Add( set.function_name_key, set );
 	}
 
 	/**
@@ -533,7 +533,7 @@ public class TJSScript : IDisposable {
 		UInt64		function_name_key		= param_access.GetFunctionNameKey();
 		// An unknown key is only logged. The dictionary lookup below then throws
 		// KeyNotFoundException.
-		if ( !function_callbacl_list_.ContainsKey( function_name_key ) ) {
+		if ( !function_callback_list_.ContainsKey( function_name_key ) ) {
 			Debug.LogError( "関数名キーから関数を特定できませんでした\n function_name_key:" + function_name_key );
 		}
 
@@ -555,7 +555,7 @@ public class TJSScript : IDisposable {
 		}
 
 		// 呼び出し
-		FunctionCallBackData	func_data	= function_callbacl_list_[ function_name_key ];
+		FunctionCallBackData	func_data	= function_callback_list_[ function_name_key ];
 		func_data.delegate_object( params_, result );
 	}
 
